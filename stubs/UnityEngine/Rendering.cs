@@ -231,7 +231,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => m_seconds = seconds;
     }
 
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+    public enum HideFlags { HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     [AttributeUsage(AttributeTargets.Field)]
