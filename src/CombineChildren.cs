@@ -1,6 +1,7 @@
 /*
  * Merges the meshes of every enabled child renderer into one mesh per material, then removes the
- * source objects. Each mesh is baked with its transform relative to this object, grouped under
+ * source objects; this object's own renderer, if it is one of them, is turned off instead. Each
+ * mesh is baked with its transform relative to this object, grouped under
  * each of its shared materials, and handed to MeshCombineUtility.Combine. When only one material
  * is found, the result goes on this object's own MeshFilter and renderer. When there are several,
  * each material gets a new child named Combined mesh. Clear removes only those named children.
@@ -51,7 +52,10 @@ public class CombineChildren : MonoBehaviour {
 					}
 				}
 
-				gos.Add(curRenderer.gameObject);
+				if (curRenderer.gameObject == gameObject)
+					curRenderer.enabled = false;
+				else
+					gos.Add(curRenderer.gameObject);
 			}
 		}
 		foreach(GameObject go in gos)

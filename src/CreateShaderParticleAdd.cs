@@ -118,6 +118,7 @@ public class CreateShaderParticleAdd : MonoBehaviour {
 
         string shader = m_shaderShader + suffix + "\" " + m_shaderProperties + m_shaderSubShaderUp + suffix + "\" " + m_shaderSubShaderDown;
 
+        Destroy(m_material);
         m_material = new Material(shader);
         // HideAndDontSave keeps the runtime material out of the hierarchy and out of saved scenes.
         m_material.hideFlags = HideFlags.HideAndDontSave;
@@ -176,6 +177,11 @@ public class CreateShaderParticleAdd : MonoBehaviour {
     private void ResetMaterialTexture(string paramName, Texture texture)
     {
         m_render.material.SetTexture(paramName, texture);
+    }
+
+    void OnDestroy()
+    {
+        Destroy(m_material);
     }
 
     private void GetColor(string paramName, out Color color)

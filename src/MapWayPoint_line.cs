@@ -189,6 +189,7 @@ public class MapWayPoint_line : MonoBehaviour {
 
         for (int i = 0, j = cubeList.Count; i < j; ++i)
         {
+            Destroy(cubeList[i].GetComponent<MeshRenderer>().material);
             Destroy(cubeList[i]);
         }
         cubeList.Clear();

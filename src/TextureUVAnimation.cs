@@ -144,5 +144,11 @@ public class TextureUVAnimation : MonoBehaviour {
 		mMat.mainTexture = mTargetTex;
 	}
 
+	void OnDestroy()
+	{
+		Destroy(mTargetTex);
+		Destroy(mMat);
+	}
+
 
 }

@@ -20,6 +20,11 @@ public class UIBaseProgress : MonoBehaviour {
 		m_material = m_transformSelf.GetComponent<Renderer>().material;
 	}
 
+	void OnDestroy()
+	{
+		Destroy(m_material);
+	}
+
 	public float GetPercent()
 	{
 		return m_precitent;

@@ -20,7 +20,8 @@ public class UIEffectRendererQueueManage : MonoBehaviour {
 			if (m_rendererQueue != value)
 			{
 				m_rendererQueue = value;
-				ResetRendererQueue(value);
+				if (m_renderers != null)
+					ResetRendererQueue(value);
 			}
 		}
 	}
@@ -76,5 +77,11 @@ public class UIEffectRendererQueueManage : MonoBehaviour {
 		{
 			m_materials.AddRange(m_renderers[i].materials);
 		}
+	}
+
+	void OnDestroy()
+	{
+		for (int i = 0; i < m_materials.Count; i++)
+			Destroy(m_materials[i]);
 	}
 }

@@ -163,6 +163,27 @@ public class SceneJobsTests : EngineTest
     }
 
     [Fact]
+    public void CombineChildren_OnAnObjectWithItsOwnMesh_KeepsTheObjectAndMergesItsMeshToo()
+    {
+        Material red = Mat("red"), blue = Mat("blue");
+        GameObject one = MeshChild("one", new GameObject("scene"), V(0, 0, 0), Quad(), red);
+        MeshChild("a", one, V(0, 0, 5), Quad(), red);
+        one.AddComponent<CombineChildren>();
+        GameObject two = MeshChild("two", new GameObject("scene"), V(0, 0, 0), Quad(), red);
+        MeshChild("b", two, V(0, 0, 5), Quad(), blue);
+        two.AddComponent<CombineChildren>();
+
+        Host.Run(1, 0.25f);
+
+        Assert.True(one && two);
+        Assert.Equal(8, one.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+        Assert.True(one.GetComponent<Renderer>().enabled);
+        // With several materials the merged children draw this object's mesh, so its own renderer is off.
+        Assert.Equal(4, MeshOf(two, red).vertices.Length);
+        Assert.False(two.GetComponent<Renderer>().enabled);
+    }
+
+    [Fact]
     public void CombineChildren_MoreMaterialsThanSubmeshes_ReuseTheLastSubmesh()
     {
         GameObject root = new GameObject("root");
@@ -250,5 +271,20 @@ public class SceneJobsTests : EngineTest
 
         Assert.False(lone.enabled);
         Assert.False(lone.SetRendererVisable(true));
+    }
+
+    [Fact]
+    public void UIEffectRendererQueueManage_QueueSetBeforeStart_IsAppliedAtStart()
+    {
+        GameObject root = new GameObject("root");
+        Renderer own = root.AddComponent<MeshRenderer>();
+        own.sharedMaterials = new[] { Mat("a") };
+        UIEffectRendererQueueManage queue = root.AddComponent<UIEffectRendererQueueManage>();
+        queue.RendererQueue = 3100;
+
+        Host.Run(1, 0.25f);
+
+        Assert.True(queue.enabled);
+        Assert.Equal(3100, own.materials[0].renderQueue);
     }
 }
