@@ -230,7 +230,6 @@ public class MapWayPoint_line : MonoBehaviour {
 		{
 			vector3s[0] = vector3s[1];
 			vector3s[vector3s.Length-1] = vector3s[vector3s.Length-2];
-			//third check
 			if (vector3s[1] == vector3s[vector3s.Length-2])
 			{
 				// When the first and last waypoints coincide, the path is a loop, and the padding

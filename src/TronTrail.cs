@@ -155,8 +155,6 @@ public class TrailManange : MonoBehaviour
 		}
 	}
 
-	//after fade out or delay or continue out, should call ClearTrail with m_specialMat
-	//done
 	void Start()
 	{
 		if(!Init())
@@ -217,7 +215,6 @@ public class TrailManange : MonoBehaviour
 	/*	  called by outer person
 	*	state into ready to Update
 	**/
-	//done
 	public void StartTrail()
 	{
 		if(!Init())
@@ -232,7 +229,6 @@ public class TrailManange : MonoBehaviour
 	/*	  called by outer person
 	*	state into ready to fade out
 	**/
-	//done
 	public void FadeOut()
 	{
 		FadeOut(m_fadeOutTime);
@@ -243,7 +239,6 @@ public class TrailManange : MonoBehaviour
 	*	m_desiredTime 		= 	timeToTweenTo;
 	*	fadeInTime 	=	fadeTime;
 	**/
-	//done
 	public void StartTrail(float timeToTweenTo, float fadeInTime)
 	{
 		m_desiredTime = timeToTweenTo;
@@ -297,7 +292,6 @@ public class TrailManange : MonoBehaviour
 	*	m_desiredTime = 0;
 	*	fadeInTime 	=	fadeTime;
 	**/
-	//done
 	public void FadeOut(float fadeTime)
 	{
 		m_desiredTime 		= 	0;
