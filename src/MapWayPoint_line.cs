@@ -224,8 +224,8 @@ public class MapWayPoint_line : MonoBehaviour {
 		// One padding slot is added at each end and filled with a copy of the endpoint, so the
 		// curve starts and ends exactly on the first and last waypoints; P0..P3 becomes
 		// P0,P0,P1,P2,P3,P3.
-		int offest = 2;
-		vector3s = new Vector3[suppliedPath.Length +  offest];
+		int offset = 2;
+		vector3s = new Vector3[suppliedPath.Length +  offset];
 		Array.Copy(suppliedPath,0,vector3s,1,suppliedPath.Length);
 		{
 			vector3s[0] = vector3s[1];

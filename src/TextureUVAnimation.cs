@@ -31,9 +31,9 @@ public class TextureUVAnimation : MonoBehaviour {
 
 	public float changeInterval = 1.0f;
 	int mTilingsCount = 0;
-	int mTilingsClick = 0;
+	int mTilingIndex = 0;
 	//拆散图片的宽度
-	int mTilingWithPix;
+	int mTilingWidthPix;
 	//拆散图片的高度
 	int mTilingHeightPix;
 
@@ -62,10 +62,10 @@ public class TextureUVAnimation : MonoBehaviour {
 		
 		mMR.enabled = false;
 		mTilingsCount = mTilingsX * mTilingsY - 1;
-		mTilingWithPix = mTex.width / mTilingsX;
+		mTilingWidthPix = mTex.width / mTilingsX;
 		mTilingHeightPix = mTex.height / mTilingsY;
 		
-		mTargetTex = new Texture2D(mTilingWithPix, mTilingHeightPix);
+		mTargetTex = new Texture2D(mTilingWidthPix, mTilingHeightPix);
 		
 		StartCoroutine(UpdateTex());
 		
@@ -78,12 +78,12 @@ public class TextureUVAnimation : MonoBehaviour {
 		while(LoopTimes == -1)
 		{
 			mMR.enabled = true;
-			SetTilingTex(mTilingsClick);
+			SetTilingTex(mTilingIndex);
 			
-			mTilingsClick++;
-			if(mTilingsClick > mTilingsCount)
+			mTilingIndex++;
+			if(mTilingIndex > mTilingsCount)
 			{
-				mTilingsClick = 0;
+				mTilingIndex = 0;
 			}
 			yield return new WaitForSeconds(changeInterval);
 		}
@@ -91,11 +91,11 @@ public class TextureUVAnimation : MonoBehaviour {
 		while(mLoopCount < LoopTimes)
 		{
 			mMR.enabled = true;
-			SetTilingTex(mTilingsClick);
-			mTilingsClick++;
-			if(mTilingsClick > mTilingsCount)
+			SetTilingTex(mTilingIndex);
+			mTilingIndex++;
+			if(mTilingIndex > mTilingsCount)
 			{
-				mTilingsClick = 0;
+				mTilingIndex = 0;
 				mLoopCount ++;
 				if(mLoopCount >= LoopTimes)
 				{
@@ -120,13 +120,13 @@ public class TextureUVAnimation : MonoBehaviour {
 		float fromX = (float)h / (float)mTilingsX * mTex.width;
 		float fromY = mTex.height - mTilingHeightPix - (float)v / (float)mTilingsY * mTex.height;
 		
-		Color[] pixelArray = mTex.GetPixels((int)fromX, (int)fromY, mTilingWithPix, mTilingHeightPix);
+		Color[] pixelArray = mTex.GetPixels((int)fromX, (int)fromY, mTilingWidthPix, mTilingHeightPix);
 		
 		if(mBack != null)
 		{
 			if(mBack.width == mTex.width && mBack.height == mTex.height)
 			{
-				Color[] pixelBackArray = mBack.GetPixels((int)fromX, (int)fromY, mTilingWithPix, mTilingHeightPix);
+				Color[] pixelBackArray = mBack.GetPixels((int)fromX, (int)fromY, mTilingWidthPix, mTilingHeightPix);
 				for(int i = 0 ; i < pixelArray.Length ; ++i)
 				{
 					pixelArray[i].a = pixelBackArray[i].a;
@@ -138,7 +138,7 @@ public class TextureUVAnimation : MonoBehaviour {
 			}
 		}
 
-		mTargetTex.SetPixels(0,0,mTilingWithPix, mTilingHeightPix, pixelArray);
+		mTargetTex.SetPixels(0,0,mTilingWidthPix, mTilingHeightPix, pixelArray);
 		mTargetTex.Apply();
 		
 		mMat.mainTexture = mTargetTex;

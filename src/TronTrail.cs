@@ -73,7 +73,7 @@ public class TrailManange : MonoBehaviour
 	private TronTrailSectionPart m_currentSection; //again make this a member for performance
 	private Matrix4x4 m_localSpaceTransform = new Matrix4x4(); //trail is recorded to local space instead of world space
 
-	private float m_clampDateTime = 0.033f;
+	private float m_clampDeltaTime = 0.033f;
 	private List<TronTrailSectionPart> m_sections = new List<TronTrailSectionPart>(); ///each update we record a trail section
 	private Mesh m_mesh; //again, create this once
 	private Vector3[] m_vertices;
@@ -247,9 +247,9 @@ public class TrailManange : MonoBehaviour
 		{
 			m_timeTransitionSpeed = Mathf.Abs(m_desiredTime - this.desiredTime) / (fadeInTime);
 		}
-		if (desiredTime <= m_clampDateTime) 
+		if (desiredTime <= m_clampDeltaTime) 
 		{
-			desiredTime = m_clampDateTime;
+			desiredTime = m_clampDeltaTime;
 		}
 		switch (m_state)
 		{
@@ -318,7 +318,7 @@ public class TrailManange : MonoBehaviour
 	private Quaternion m_lastRotation;
 	private Quaternion m_tempRotation;
 
-	private void Itterate(float itterateTime)
+	private void Iterate(float iterateTime)
 	{
 			
 		m_position = m_myTran.position;
@@ -341,14 +341,14 @@ public class TrailManange : MonoBehaviour
 			{
 				trailSectionPart.upDir = m_myTran.up;
 			}
-			trailSectionPart.time = itterateTime;
+			trailSectionPart.time = iterateTime;
 			m_sections.Insert(0, trailSectionPart); // recorded the most recent forsection
 		}
 	}
 		/// 经常调用的方法 用于中间插值  
 		/// curtime 当前时间 
-		/// datetime 上次更新时间与 当前时间的差值
-	private void Itterate(float curTime, float dateTime)
+		/// deltaTime 上次更新时间与 当前时间的差值
+	private void Iterate(float curTime, float deltaTime)
 	{
 		TronTrailSectionPart trailSectionPart;
 		if (m_sections.Count <= 0) 
@@ -375,10 +375,10 @@ public class TrailManange : MonoBehaviour
 		m_curFrameRotation = m_myTran.rotation;
 
 		float t =  0;
-		while (m_currentIncrement < dateTime )
+		while (m_currentIncrement < deltaTime )
 		{
 			m_currentIncrement += m_subsectionIncrement;
-			t = m_currentIncrement / dateTime; // normalized
+			t = m_currentIncrement / deltaTime; // normalized
 			m_position = Vector3.Lerp(m_lastPosition, m_curFramePosition, t);
 
 
@@ -398,7 +398,7 @@ public class TrailManange : MonoBehaviour
 					m_tempRotation = Quaternion.Lerp(m_lastRotation, m_curFrameRotation, t);
 					trailSectionPart.upDir = m_tempRotation * Vector3.up;
 				}
-				trailSectionPart.time = curTime - dateTime + m_currentIncrement;				
+				trailSectionPart.time = curTime - deltaTime + m_currentIncrement;				
 
 					// recorded the most recent forsection
 				m_sections.Insert(0, trailSectionPart);
@@ -407,7 +407,7 @@ public class TrailManange : MonoBehaviour
 		}
 
 		//trail update 
-		m_currentIncrement -= dateTime;
+		m_currentIncrement -= deltaTime;
 		m_lastPosition = m_curFramePosition;
 		m_lastRotation = m_curFrameRotation;
 	}
@@ -456,10 +456,10 @@ public class TrailManange : MonoBehaviour
 			// timeScale
 		if (m_gatherDeltaTimeAutomatically)
 		{
-			m_clampDateTime = Mathf.Clamp(Time.deltaTime / Time.timeScale, 0, 0.066f);
-			m_subsectionIncrement =  Mathf.Clamp(m_subsectionIncrement, m_minSubsectionIncrement, m_clampDateTime);
+			m_clampDeltaTime = Mathf.Clamp(Time.deltaTime / Time.timeScale, 0, 0.066f);
+			m_subsectionIncrement =  Mathf.Clamp(m_subsectionIncrement, m_minSubsectionIncrement, m_clampDeltaTime);
 		}
-		if (m_clampDateTime > 0)
+		if (m_clampDeltaTime > 0)
 		{
 	
 			if (desiredTime > 0)
@@ -468,23 +468,23 @@ public class TrailManange : MonoBehaviour
 				{
 					case eQuality.simple:
 					{
-						Itterate(timeNow);
-						return UpdateTrail(timeNow, m_clampDateTime);
+						Iterate(timeNow);
+						return UpdateTrail(timeNow, m_clampDeltaTime);
 					}
 					case eQuality.highRow:
 					{
-						Itterate(timeNow);
-						return UpdateTrail(timeNow, m_clampDateTime, m_vertexCount);
+						Iterate(timeNow);
+						return UpdateTrail(timeNow, m_clampDeltaTime, m_vertexCount);
 					}
 					case eQuality.highColumn:
 					{
-						Itterate(timeNow, m_clampDateTime);
-						return UpdateTrail(timeNow, m_clampDateTime);
+						Iterate(timeNow, m_clampDeltaTime);
+						return UpdateTrail(timeNow, m_clampDeltaTime);
 					}
 					case eQuality.highest:
 					{
-						Itterate(timeNow, m_clampDateTime);
-						return UpdateTrail(timeNow, m_clampDateTime, m_vertexCount);
+						Iterate(timeNow, m_clampDeltaTime);
+						return UpdateTrail(timeNow, m_clampDeltaTime, m_vertexCount);
 					}
 				}
 				return false;
@@ -514,7 +514,7 @@ public class TrailManange : MonoBehaviour
 
 	/************************************************************/
 	/*	  called every frame
-	*	while clampDateTime > 0::clampDateTime = Mathf.Clamp(Time.deltaTime / Time.timeScale, 0, 0.066f);
+	*	while clampDeltaTime > 0::clampDeltaTime = Mathf.Clamp(Time.deltaTime / Time.timeScale, 0, 0.066f);
 	**/
 	private bool UpdateTrail(float currentTime, float deltaTime)
 	{
@@ -557,11 +557,11 @@ public class TrailManange : MonoBehaviour
 		
 			// Add new
 		float minTime = m_sections[a - 1].time;
-		float totalDistance = m_sections[0].time - minTime;
-		float lerp;
+		float totalTime = m_sections[0].time - minTime;
+		float width;
 		int i;
 		float t;	// timeLerpedBetweenMinAndMax
-		Vector3 vertTow;
+		Vector3 upDir;
 		Color color;
 			// a > 2
 		for (i = 0; i < a; i++)
@@ -569,12 +569,12 @@ public class TrailManange : MonoBehaviour
 			m_currentSection = m_sections[i];
 				
 			t = 0;
-			t =  1 - ((m_currentSection.time - minTime) / totalDistance);
-			vertTow = m_currentSection.upDir;
+			t =  1 - ((m_currentSection.time - minTime) / totalTime);
+			upDir = m_currentSection.upDir;
 
-			m_vertices[i * 2] = m_localSpaceTransform.MultiplyPoint(m_currentSection.point);	// national coordinate system
-			lerp = Mathf.Lerp(m_startWidth, m_endWidth, t);
-			m_vertices[i * 2 + 1] = m_localSpaceTransform.MultiplyPoint(m_currentSection.point + vertTow * lerp );
+			m_vertices[i * 2] = m_localSpaceTransform.MultiplyPoint(m_currentSection.point);	// local coordinate system
+			width = Mathf.Lerp(m_startWidth, m_endWidth, t);
+			m_vertices[i * 2 + 1] = m_localSpaceTransform.MultiplyPoint(m_currentSection.point + upDir * width );
 				// uv base on fort part(m_startWidth) to end part(m_endWidth)
 			m_uv[i * 2] = new Vector2(t, 0);
 			m_uv[i * 2 + 1] = new Vector2(t, 1);
@@ -641,15 +641,15 @@ public class TrailManange : MonoBehaviour
 		
 			// Add new
 		float minTime = m_sections[a - 1].time;
-		float totalDistance = m_sections[0].time - minTime;
+		float totalTime = m_sections[0].time - minTime;
 
 		float lerp;
 		Color color;
-		Vector3 vertTow;
+		Vector3 upDir;
 		int i;
 		int vertexCount1 = vertexCount - 1;
 		int index;
-		float widthTow;
+		float width;
 		int j;
 			//a > 2 and 
 		//vertexCount >= 3
@@ -658,15 +658,15 @@ public class TrailManange : MonoBehaviour
 			m_currentSection = m_sections[i];
 			
 			lerp = 0;
-			lerp =  1 - ((m_currentSection.time - minTime) / totalDistance);
-            vertTow = m_currentSection.upDir;
+			lerp =  1 - ((m_currentSection.time - minTime) / totalTime);
+            upDir = m_currentSection.upDir;
 			
 			color = Color.Lerp(m_startColor, m_endColor, lerp);
 			for (j = 0; j < vertexCount; j++)
 			{
 				index = i * vertexCount + j;
-				widthTow = Mathf.Lerp(m_startWidth, m_endWidth, lerp);
-				m_vertices[index] = m_localSpaceTransform.MultiplyPoint(m_currentSection.point + vertTow * widthTow * j/ vertexCount1);
+				width = Mathf.Lerp(m_startWidth, m_endWidth, lerp);
+				m_vertices[index] = m_localSpaceTransform.MultiplyPoint(m_currentSection.point + upDir * width * j/ vertexCount1);
 					// j column'uv is always base on fort part(m_startWidth) to end part(m_endWidth)
 				if (j < m_uvIgnoreIndex)
 				{
@@ -683,16 +683,16 @@ public class TrailManange : MonoBehaviour
 		// a > 2
 		//vertexCount >= 3
 		int triangleBLineNum = a - 1;
-		int triangelLoopNum = 6 * vertexCount1;
+		int triangleLoopNum = 6 * vertexCount1;
 
 		int tri;
-		int[] triangles = new int[triangleBLineNum * triangelLoopNum];
+		int[] triangles = new int[triangleBLineNum * triangleLoopNum];
 		int index1;
 		int triangleIndex;
 		
 		for (tri = 0; tri < triangleBLineNum; tri++)
 		{
-			index1 = tri * triangelLoopNum;						
+			index1 = tri * triangleLoopNum;						
 			for (j = 0; j < vertexCount1; j++)
 			{
 				index = tri * vertexCount + j;

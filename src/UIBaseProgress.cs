@@ -6,7 +6,7 @@ public class UIBaseProgress : MonoBehaviour {
 	public string m_particleObjectName = "";
 
 
-	protected float m_precitent = 0;
+	protected float m_percent = 0;
 	protected Material m_material;
 
 	protected Transform m_transformSelf;
@@ -27,7 +27,7 @@ public class UIBaseProgress : MonoBehaviour {
 
 	public float GetPercent()
 	{
-		return m_precitent;
+		return m_percent;
 	}
 
 	public Material GetMaterial()
@@ -36,8 +36,8 @@ public class UIBaseProgress : MonoBehaviour {
 	}
 	public virtual void SetPercent(float percent)
 	{
-		m_precitent = Mathf.Clamp01(percent);
-		m_material.SetFloat("_Percent", m_precitent);
+		m_percent = Mathf.Clamp01(percent);
+		m_material.SetFloat("_Percent", m_percent);
 	}
 
 }

@@ -8,7 +8,7 @@ public class UIEffectProgressBar : UIBaseProgress
 	public override void SetPercent(float percent)
 	{
 		base.SetPercent(percent);
-		m_angle = 360 * m_precitent;
+		m_angle = 360 * m_percent;
 		m_rotation = Quaternion.AngleAxis(m_angle, Vector3.up);
 		m_transformParticle.rotation = m_transformSelf.rotation * m_rotation;
 	}
