@@ -103,8 +103,7 @@ public class CreateShaderParticleAdd : MonoBehaviour {
         // further change.
         m_depth = Mathf.Clamp(m_depth, -10, 10);
         //从shader池中找shader的深度
-        bool b = CheckShaderExist();
-        if (b)
+        if (CheckShaderExist())
             return;
 
         //构造new shader

@@ -166,7 +166,7 @@ public class MapWayPoint_line : MonoBehaviour {
             // (2,3,4) and (5,4,3).
             int triangleNum = numbers * 2 - 2;
             int[] triangles = new int[triangleNum * 3];
-            for (int i = 0; i < numbers * 2 - 2; i++)
+            for (int i = 0; i < triangleNum; i++)
             {
                 for (int j = 0; j < 3; j++)
                 {
@@ -217,16 +217,14 @@ public class MapWayPoint_line : MonoBehaviour {
 	
 	Vector3[] PathControlPointGenerator(Vector3[] path)
 	{
-		Vector3[] suppliedPath = path;
-		
 		//Create and store path points:
 		Vector3[] vector3s;
 		// One padding slot is added at each end and filled with a copy of the endpoint, so the
 		// curve starts and ends exactly on the first and last waypoints; P0..P3 becomes
 		// P0,P0,P1,P2,P3,P3.
 		int offset = 2;
-		vector3s = new Vector3[suppliedPath.Length +  offset];
-		Array.Copy(suppliedPath,0,vector3s,1,suppliedPath.Length);
+		vector3s = new Vector3[path.Length +  offset];
+		Array.Copy(path,0,vector3s,1,path.Length);
 		{
 			vector3s[0] = vector3s[1];
 			vector3s[vector3s.Length-1] = vector3s[vector3s.Length-2];

@@ -117,8 +117,8 @@ public class TextureUVAnimation : MonoBehaviour {
 		int v = index / mTilingsX;
 		int h = index % mTilingsX;
 		
-		float fromX = (float)h / (float)mTilingsX * mTex.width;
-		float fromY = mTex.height - mTilingHeightPix - (float)v / (float)mTilingsY * mTex.height;
+		float fromX = (float)h / mTilingsX * mTex.width;
+		float fromY = mTex.height - mTilingHeightPix - (float)v / mTilingsY * mTex.height;
 		
 		Color[] pixelArray = mTex.GetPixels((int)fromX, (int)fromY, mTilingWidthPix, mTilingHeightPix);
 		

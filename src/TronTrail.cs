@@ -503,7 +503,7 @@ public class TrailManange : MonoBehaviour
 		if (!ForStateUpdate(timeNow))
 		{
 			SetState(eTrailState.None);
-		};
+		}
 	}
 
 	private void SetState(eTrailState state)
@@ -538,7 +538,7 @@ public class TrailManange : MonoBehaviour
 		if (desiredTime != m_desiredTime)
 		{
 			float k = deltaTime * m_timeTransitionSpeed;
-			desiredTime = (desiredTime > m_desiredTime) ? Mathf.Max(desiredTime = desiredTime - k, m_desiredTime) : Mathf.Min(desiredTime = desiredTime + k, m_desiredTime);
+			desiredTime = (desiredTime > m_desiredTime) ? Mathf.Max(desiredTime - k, m_desiredTime) : Mathf.Min(desiredTime + k, m_desiredTime);
 		}
 		if (a < 2)
 		{
@@ -568,7 +568,6 @@ public class TrailManange : MonoBehaviour
 		{				
 			m_currentSection = m_sections[i];
 				
-			t = 0;
 			t =  1 - ((m_currentSection.time - minTime) / totalTime);
 			upDir = m_currentSection.upDir;
 
@@ -623,7 +622,7 @@ public class TrailManange : MonoBehaviour
 		if (desiredTime != m_desiredTime)
 		{
 			float k = deltaTime * m_timeTransitionSpeed;
-			desiredTime = (desiredTime > m_desiredTime) ? Mathf.Max(desiredTime = desiredTime - k, m_desiredTime) : Mathf.Min(desiredTime = desiredTime + k, m_desiredTime);
+			desiredTime = (desiredTime > m_desiredTime) ? Mathf.Max(desiredTime - k, m_desiredTime) : Mathf.Min(desiredTime + k, m_desiredTime);
 		}
 		if (a < 2)
 		{
@@ -657,7 +656,6 @@ public class TrailManange : MonoBehaviour
 		{				
 			m_currentSection = m_sections[i];
 			
-			lerp = 0;
 			lerp =  1 - ((m_currentSection.time - minTime) / totalTime);
             upDir = m_currentSection.upDir;
 			
