@@ -24,14 +24,17 @@ public class MeshCombineUtility {
 		List<int> triangles = new List<int>();
 
 		foreach (MeshInstance combine in combines) {
-			Mesh mesh = combine.mesh;
+			// The engine hands out a new copy of a mesh array on each read, so each is read once.
+			Vector3[] meshVertices = combine.mesh.vertices;
+			Vector2[] meshUv = combine.mesh.uv;
+			Color[] meshColors = combine.mesh.colors;
 			int offset = vertices.Count;
-			for (int i = 0; i < mesh.vertices.Length; i++) {
-				vertices.Add(combine.transform.MultiplyPoint(mesh.vertices[i]));
-				uv.Add(i < mesh.uv.Length ? mesh.uv[i] : new Vector2());
-				colors.Add(i < mesh.colors.Length ? mesh.colors[i] : Color.white);
+			for (int i = 0; i < meshVertices.Length; i++) {
+				vertices.Add(combine.transform.MultiplyPoint(meshVertices[i]));
+				uv.Add(i < meshUv.Length ? meshUv[i] : new Vector2());
+				colors.Add(i < meshColors.Length ? meshColors[i] : Color.white);
 			}
-			foreach (int index in mesh.GetTriangles(combine.subMeshIndex))
+			foreach (int index in combine.mesh.GetTriangles(combine.subMeshIndex))
 				triangles.Add(index + offset);
 		}
 
